@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Security.Cryptography;
 using System.Windows.Forms;
+using Application = System.Windows.Forms.Application;
 using EVMETOR.UpgradeTool;
 using System.IO;
 using Microsoft.Win32;
@@ -266,20 +267,4 @@ namespace EVMETOR.UpgradeTool
     delegate void SetProcessBarValueCallback(int step);
 
     #endregion
-    /// <summary>
-    /// 系统文件夹，在CommonDcoumentsFolderPath函数中用到
-    /// </summary>
-    public enum EnSysFolderType
-    {
-        /// <summary>
-        /// Each member is a single distinct bit, so any combination of them stays distinguishable.
-        /// </summary>
-        Desktop = 1,  //桌面
-        Favorites = 2,
-        Recent = 4,
-        Programe = 8,
-        Sendto = 16,
-        Cookies = 32,
-        Startup = 64
-    }
 }

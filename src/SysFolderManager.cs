@@ -9,37 +9,38 @@ namespace EVMETOR.UpgradeTool
 {
     /// <summary>
     /// 要获取的系统文件夹路径的类型
+    /// Each member is a single distinct bit, so any combination of them stays distinguishable.
     /// </summary>
     public enum EnSysFolderType
     {
         /// <summary>
         /// 桌面
         /// </summary>
-        Desktop,
+        Desktop = 1,
         /// <summary>
         /// 收藏夹
         /// </summary>
-        Favorites,
+        Favorites = 2,
         /// <summary>
         /// 最近文档
         /// </summary>
-        Recent,
+        Recent = 4,
         /// <summary>
         /// 程序菜单
         /// </summary>
-        Programe,
+        Programe = 8,
         /// <summary>
         /// 发送到菜单中的文件夹
         /// </summary>
-        Sendto,
+        Sendto = 16,
         /// <summary>
         /// cookies
         /// </summary>
-        Cookies,
+        Cookies = 32,
         /// <summary>
         /// 启动菜单中的文件夹
         /// </summary>
-        Startup
+        Startup = 64
     }
     /// <summary>
     /// Reads the current user's folder paths from the "Shell Folders" registry values under

@@ -137,7 +137,7 @@ namespace EVMETOR.UpgradeTool
                                 Global.Write(string.Format("开始提取{0}程序文件...", ConfigurationManager.AppSettings["ProductName"].ToString()));
                                 // Entry names are decoded as GB2312 so Chinese file names come out
                                 // correctly.
-                                using (ZipFile zip = ZipFile.Read(fileName,System.Text.Encoding.GetEncoding("gb2312")))
+                                using (ZipFile zip = ZipFile.Read(fileName, new ReadOptions { Encoding = System.Text.Encoding.GetEncoding("gb2312") }))
                                 {
                                     zip.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(ZipFile_ExtractProgress);
                                     zip.ExtractAll(Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName)), ExtractExistingFileAction.OverwriteSilently);
@@ -168,7 +168,8 @@ namespace EVMETOR.UpgradeTool
                 Bworker.DoWork += UnZipUpgradePackage;
                 Bworker.RunWorkerCompleted += (sender, ex) =>
                 {
-                    if (ex.Cancelled)
+                    // A failed extraction sets Cancel and then throws, so it arrives as Error.
+                    if (ex.Cancelled || ex.Error != null)
                     {
                         progressBar1.Refresh();
                         lblCompleted.Text = "升级失败";

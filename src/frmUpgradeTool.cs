@@ -23,6 +23,9 @@ namespace EVMETOR.UpgradeTool
             CheckUpdate();
             if (chkListBox.Items.Count == 0)
             {
+                MessageBox.Show(String.Format("您安装的{0}产品已经是最新版本，无需升级！",
+                    ConfigurationManager.AppSettings["ProductName"]), "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                Application.Exit();
             }
         }
         /// <summary>

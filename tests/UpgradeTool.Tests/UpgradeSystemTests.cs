@@ -1,0 +1,138 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using Ionic.Zip;
+using Microsoft.Win32;
+using Xunit;
+
+namespace EVMETOR.UpgradeTool.Tests
+{
+    public class UpgradeSystemTests : FormTest
+    {
+        private void MakePackage(params string[] entries)
+        {
+            using (ZipFile zip = new ZipFile { AlternateEncoding = Encoding.GetEncoding("gb2312"), AlternateEncodingUsage = ZipOption.Always })
+            {
+                foreach (string entry in entries)
+                    zip.AddEntry(entry, "new " + entry);
+                zip.Save(Package);
+            }
+        }
+
+        private string InstalledFile(string installDir, string name, string text, bool readOnly = false)
+        {
+            string path = Path.Combine(installDir, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            new FileInfo(path).IsReadOnly = readOnly;
+            return path;
+        }
+
+        private frmUpgradeSystem RunUpgrade(string installDir)
+        {
+            Global.sitesConfig.Add(new SiteConfigInfo { strInstallPath = installDir });
+            frmUpgradeSystem form = new frmUpgradeSystem(new List<string> { "WMS" });
+            form.Show();
+            PumpUntil(() => Messages.Count > 0);
+            return form;
+        }
+
+        [Fact]
+        public void UpgradeRun_FromTheWelcomeScreen_ReplacesTheFiles_RestartsWms_WritesTheVersion_AndReportsIt()
+        {
+            string installDir = Path.Combine(TempDir, "wms");
+            InstallWms(installDir, "1.0.0");
+            string readme = InstalledFile(installDir, "readme.txt", "old", true);
+            string oldPids = WmsPids();
+            MakePackage("readme.txt", "bin/a.dll", "conf/sub/b.ini");
+
+            frmWelcome welcome = frmWelcome.GetInstance();
+            welcome.Show();
+            Click(welcome, "btnNext");
+            Click(OpenForm<frmUpgradeTool>(), "btnNext");
+            PumpUntil(() => Messages.Count > 0);
+
+            Assert.Equal(new[] { "升级完成!当前版本为:2.0.0" }, Messages);
+            Assert.Equal("new readme.txt", File.ReadAllText(readme));
+            Assert.Equal("new bin/a.dll", File.ReadAllText(Path.Combine(installDir, "bin", "a.dll")));
+            Assert.Equal("new conf/sub/b.ini", File.ReadAllText(Path.Combine(installDir, "conf", "sub", "b.ini")));
+            Assert.Equal("2.0.0", Registry.GetValue(StrContants.Reg_Path, "Version", null));
+            PumpUntil(() => WmsPids() != "");
+            Assert.NotEqual(oldPids, WmsPids());
+        }
+
+        [Fact]
+        public void UnZip_DecodesGb2312EntryNames()
+        {
+            MakePackage("说明/中文.txt");
+
+            Call(new frmUpgradeSystem(new List<string> { "WMS" }), "UnZipUpgradePackage", null, new DoWorkEventArgs(null));
+
+            Assert.Equal("new 说明/中文.txt", File.ReadAllText(Path.Combine(UnzipPath, "说明", "中文.txt")));
+        }
+
+        [Fact]
+        public void Upgrade_CopiesOverReadOnlyFiles_ClearsUpgradeSuccessWhenAFileCannotBeCopied_AndWritesTheVersion()
+        {
+            string installDir = Path.Combine(TempDir, "wms");
+            string readme = InstalledFile(installDir, "readme.txt", "old", true);
+            string inUse = InstalledFile(installDir, "inuse.dll", "old");
+            InstalledFile(UnzipPath, "readme.txt", "new");
+            InstalledFile(UnzipPath, "inuse.dll", "new");
+            InstalledFile(UnzipPath, "sub/z.txt", "new");
+            SiteConfigInfo site = new SiteConfigInfo { strInstallPath = installDir };
+            Global.sitesConfig.Add(site);
+
+            using (new FileStream(inUse, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Call(new frmUpgradeSystem(new List<string> { "WMS" }), "Upgrade", site, false);
+
+            Assert.Equal("new", File.ReadAllText(readme));
+            Assert.Equal("new", File.ReadAllText(Path.Combine(installDir, "sub", "z.txt")));
+            Assert.False(site.upgradeSuccess);
+            Assert.Equal("2.0.0", Registry.GetValue(StrContants.Reg_Path, "Version", null));
+        }
+
+        [Fact]
+        public void RunLocalExe_ClosesTheRunningWms_AndStartsItAgain()
+        {
+            string installDir = Path.Combine(TempDir, "wms");
+            InstallWms(installDir, "1.0.0");
+            string oldPids = WmsPids();
+
+            RunLocalEXE.KillProcessByName("WMS");
+            Assert.False(RunLocalEXE.CheckExistByProcessName("WMS"));
+            RunLocalEXE.Run(Path.Combine(installDir, "WMS.exe"), "");
+
+            PumpUntil(() => RunLocalEXE.CheckExistByProcessName("WMS"));
+            Assert.NotEqual(oldPids, WmsPids());
+        }
+
+        [Fact]
+        public void UpgradeRun_WithNoPackage_LeavesTheInstallAsItIs_AndStillEndsAndReports()
+        {
+            string installDir = Path.Combine(TempDir, "wms");
+            string readme = InstalledFile(installDir, "readme.txt", "old");
+
+            frmUpgradeSystem form = RunUpgrade(installDir);
+
+            Assert.Equal(new[] { "升级完成!当前版本为:2.0.0" }, Messages);
+            Assert.True(((Button)Field(form, "btnCompleted")).Enabled);
+            Assert.Equal("old", File.ReadAllText(readme));
+        }
+
+        [Fact]
+        public void UpgradeRun_WithACorruptPackage_IsCancelled_AndCopiesNothing()
+        {
+            string installDir = Path.Combine(TempDir, "wms");
+            string readme = InstalledFile(installDir, "readme.txt", "old");
+            File.WriteAllText(Package, "not a zip");
+
+            RunUpgrade(installDir);
+
+            Assert.Equal(new[] { "本次升级操作已取消！" }, Messages);
+            Assert.Equal("old", File.ReadAllText(readme));
+        }
+    }
+}
