@@ -158,6 +158,7 @@ namespace EVMETOR.UpgradeTool
             this.Controls.Add(this.panel2);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.Icon = EVMETOR.UpgradeTool.Properties.Resources.Icon;
+            this.KeyPreview = true;
             this.MaximizeBox = false;
             this.Name = "frmUpgradeSystem";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Ionic.Zip;
@@ -110,7 +112,7 @@ namespace EVMETOR.UpgradeTool.Tests
         }
 
         [Fact]
-        public void UpgradeRun_WithNoPackage_LeavesTheInstallAsItIs_AndStillEndsAndReports()
+        public void UpgradeRun_WithNoPackage_LeavesTheInstallAsItIs_StillEndsAndReports_AndClosesOnEscape()
         {
             string installDir = Path.Combine(TempDir, "wms");
             string readme = InstalledFile(installDir, "readme.txt", "old");
@@ -120,6 +122,15 @@ namespace EVMETOR.UpgradeTool.Tests
             Assert.Equal(new[] { "升级完成!当前版本为:2.0.0" }, Messages);
             Assert.True(((Button)Field(form, "btnCompleted")).Enabled);
             Assert.Equal("old", File.ReadAllText(readme));
+
+            // Escape posted to the log box, once the run has ended, closes the upgrade screen.
+            TextBox log = (TextBox)Field(form, "txtContent");
+            log.Focus();
+            Type xplatUI = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI");
+            Type msg = xplatUI.Assembly.GetType("System.Windows.Forms.Msg");
+            xplatUI.GetMethod("PostMessage", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null)
+                .Invoke(null, new object[] { log.Handle, Enum.ToObject(msg, 0x100 /* WM_KEYDOWN */), (IntPtr)Keys.Escape, IntPtr.Zero });
+            PumpUntil(() => form.IsDisposed);
         }
 
         [Fact]
