@@ -203,9 +203,9 @@ namespace EVMETOR.UpgradeTool
         public static DbDataReader ExecuteReader(DbProviderFactory dbProviderFactory, string connectionString, string sql)
         {
             DbDataReader reader;
+            DbConnection conn = null;
             try
             {
-                DbConnection conn;
                 DbCommand cmd;
                 BuildCommand(dbProviderFactory, connectionString, sql, out conn, out cmd);
                 conn.Open();
@@ -217,6 +217,7 @@ namespace EVMETOR.UpgradeTool
             }
             catch (SqlException ex)
             {
+                if (conn != null) conn.Close();
                 throw new Exception(ex.Message);
             }
             return reader;
@@ -296,10 +297,10 @@ namespace EVMETOR.UpgradeTool
         {
             SqlConnection connection = new SqlConnection(connStr);
             SqlCommand cmd = new SqlCommand(Sql, connection);
-            connection.Open();
-            connection.ChangeDatabase(DatabaseName);
             try
             {
+                connection.Open();
+                connection.ChangeDatabase(DatabaseName);
                 int res = cmd.ExecuteNonQuery();
                 return res;
             }
@@ -322,6 +323,7 @@ namespace EVMETOR.UpgradeTool
         {
             SqlConnection connection = null;
             SqlTransaction tran = null;
+            StreamReader f = null;
 
             try
             {
@@ -333,17 +335,21 @@ namespace EVMETOR.UpgradeTool
                 cmd.CommandType = CommandType.Text;
                 cmd.Transaction = tran;
 
-                StreamReader f = new StreamReader(sqlFilePath, System.Text.Encoding.Default);
+                f = new StreamReader(sqlFilePath, System.Text.Encoding.Default);
                 StringBuilder sb = new StringBuilder();
                 string str;
                 while ((str = f.ReadLine()) != null)
                 {
-                    // A line whose trimmed, lower-cased text begins with "go" ends the batch once
-                    // text has accumulated; that separator line itself is never sent.
-                    if (str.Trim().ToLower().StartsWith("go") && !string.IsNullOrEmpty(sb.ToString().Trim()))
+                    // Only a line that is exactly "go" in any case, with surrounding spaces ignored,
+                    // ends the batch once text has accumulated; that separator line itself is
+                    // never sent.
+                    if (str.Trim().ToLower().Equals("go"))
                     {
-                        cmd.CommandText = sb.ToString();
-                        cmd.ExecuteNonQuery();
+                        if (!string.IsNullOrEmpty(sb.ToString().Trim()))
+                        {
+                            cmd.CommandText = sb.ToString();
+                            cmd.ExecuteNonQuery();
+                        }
 
                         sb.Remove(0, sb.Length);
                     }
@@ -373,6 +379,10 @@ namespace EVMETOR.UpgradeTool
             }
             finally
             {
+                if (f != null)
+                {
+                    f.Close();
+                }
                 if (connection != null)
                 {
                     connection.Close();

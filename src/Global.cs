@@ -153,7 +153,7 @@ namespace EVMETOR.UpgradeTool
         {
             try
             {
-                System.IO.FileStream file = new System.IO.FileStream(fileName, System.IO.FileMode.Open);
+                System.IO.FileStream file = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
                 byte[] retVal = md5.ComputeHash(file);
                 file.Close();
@@ -187,7 +187,7 @@ namespace EVMETOR.UpgradeTool
                 for (int i = 0; i < s.Length; i++)
                 {
                     int v = int.Parse(s[i]);
-                    int ov = int.Parse(old_s[i]);
+                    int ov = i < old_s.Length ? int.Parse(old_s[i]) : 0;
 
                     if (v < ov)
                     {

@@ -40,8 +40,8 @@ namespace EVMETOR.UpgradeTool
                 Application.Exit();
         }
         /// <summary>
-        /// Each preloaded assembly is handed out once: its entry is set to null, so a repeat
-        /// request, or a name not embedded, throws DllNotFoundException.
+        /// A preloaded assembly is handed out on every request for it; a name not embedded gets
+        /// null, so the runtime goes on with its own probing.
         /// </summary>
         private static Assembly ResolveHandler(object sender, ResolveEventArgs args)
         {
@@ -49,12 +49,11 @@ namespace EVMETOR.UpgradeTool
             string name = new AssemblyName(args.Name).FullName;
             if (_dlls.TryGetValue(name, out ret) && ret != null)
             {
-                _dlls[name] = null;
                 return ret;
             }
             else
             {
-                throw new DllNotFoundException(name);
+                return null;
             }
         }
         private static void ResolveResource()

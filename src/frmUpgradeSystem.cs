@@ -188,9 +188,9 @@ namespace EVMETOR.UpgradeTool
                         this.Bworker.DoWork += UpgradeSingleSite;
                         this.Bworker.RunWorkerCompleted += Bworker_RunWorkerCompleted;
                         var toUpgradeSites = Global.sitesConfig.Where(e => e.upgradeEnable && (!e.finishedUpgrade));
-                        // With no pending site, the per-site worker is not started and
-                        // AfterUpgradedSystem is not called.
-                        if (null == toUpgradeSites || toUpgradeSites.Count() < 1) { return; }
+                        // With no pending site, the per-site worker is not started and the run
+                        // goes straight to AfterUpgradedSystem.
+                        if (null == toUpgradeSites || toUpgradeSites.Count() < 1) { this.AfterUpgradedSystem(); return; }
                         var toUpgradeSite = toUpgradeSites.First();
                         this.Bworker.RunWorkerAsync(toUpgradeSite);
                     }
@@ -275,8 +275,6 @@ namespace EVMETOR.UpgradeTool
                 // below never returns it again.
                 site.finishedUpgrade = true;
                 Global.Write(string.Format("系统{0}升级完成...", site.databaseName));
-                // span.Minutes is the minutes component, not TotalMinutes: 75 s gives 1, but 1 h 0
-                // min 30 s gives 0.
                 var span = DateTime.Now.Subtract(dtmStart);
                 // This query must run after finishedUpgrade is set, or it would pick the current
                 // site again.
@@ -284,20 +282,22 @@ namespace EVMETOR.UpgradeTool
                 if (null != nextSite)
                 {
                     // The next site is switched to HIGHT_SPEED when this site took a minute or
-                    // more by that measure.
-                    if (span.Minutes >= 1)
+                    // more.
+                    if (span.TotalMinutes >= 1)
                     {
                         nextSite.upgradeModel = UpgradeMode.HIGHT_SPEED;
                     }
                 }
-                // When this block throws, Result stays unset, so the completion handler gets null
-                // and goes straight to AfterUpgradedSystem.
                 e.Result = nextSite;
             }
             catch (Exception ex)
             {
+                // The failed site is reported with those whose check failed, and the run goes on
+                // with the next pending site.
                 site.finishedUpgrade = true;
-                Global.Write(string.Format("系统{0}升级失败，错误信息:"+ex.Message, site.custName));
+                site.upgradeAutoCheckSuccess = false;
+                Global.Write(string.Format("系统{0}升级失败，错误信息:{1}", site.custName, ex.Message));
+                e.Result = Global.sitesConfig.Where(t => t.upgradeEnable && !t.finishedUpgrade).FirstOrDefault();
             }
         }
 
@@ -359,11 +359,11 @@ namespace EVMETOR.UpgradeTool
             try
             {
                 // The restart flag and exe path both come from the first upgrade-enabled site,
-                // whatever site is passed in. The flag is not cleared here, so WMS.exe is started
-                // again after every site run.
+                // whatever site is passed in. WMS.exe is started only after the last pending
+                // site, so it holds no files while other sites are overwritten.
                 var restartExe = Global.sitesConfig.First(e => e.upgradeEnable).restartExe;
                 string exePath = Path.Combine(Global.sitesConfig.First(e => e.upgradeEnable).strInstallPath, "WMS.exe");
-                if (restartExe && File.Exists(exePath))
+                if (restartExe && File.Exists(exePath) && !Global.sitesConfig.Any(t => t.upgradeEnable && !t.finishedUpgrade && t != site))
                 {
                     RunLocalEXE.Run(exePath,"");
                 }

@@ -61,6 +61,7 @@ namespace EVMETOR.UpgradeTool
                         chkListBox.SetItemChecked(chkListBox.Items.Count - 1, true);
                     }
                 }
+                astKey.Close();
             }
         }
         private void btnNext_Click(object sender, EventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -63,6 +64,29 @@ namespace EVMETOR.UpgradeTool.Tests
             Assert.Equal("2.0.0", Registry.GetValue(StrContants.Reg_Path, "Version", null));
             PumpUntil(() => WmsPids() != "");
             Assert.NotEqual(oldPids, WmsPids());
+        }
+
+        [Fact]
+        public void UpgradeRun_OverSeveralSites_GoesOnPastAFailedSite_ReportsIt_AndRestartsWmsOnceAtTheEnd()
+        {
+            string first = Path.Combine(TempDir, "wms");
+            InstallWms(first, "1.0.0");
+            // A file stands where the second site's folder would go; its name is a braced GUID.
+            string blocker = Path.Combine(TempDir, "{3F2504E0-4F89-11D3-9A0C-0305E82C3301}");
+            File.WriteAllText(blocker, "");
+            string third = Path.Combine(TempDir, "third");
+            MakePackage("readme.txt");
+            Global.sitesConfig.Add(new SiteConfigInfo { strInstallPath = first });
+            Global.sitesConfig.Add(new SiteConfigInfo { strInstallPath = Path.Combine(blocker, "wms"), custName = "乙" });
+            Global.sitesConfig.Add(new SiteConfigInfo { strInstallPath = third });
+
+            new frmUpgradeSystem(new List<string> { "WMS" }).Show();
+            PumpUntil(() => Messages.Count > 1);
+
+            Assert.Equal(new[] { string.Format(StrContants.UPGRADE_FAIL_MSG, "乙"), "升级完成!当前版本为:2.0.0" }, Messages);
+            Assert.Equal("new readme.txt", File.ReadAllText(Path.Combine(first, "readme.txt")));
+            Assert.Equal("new readme.txt", File.ReadAllText(Path.Combine(third, "readme.txt")));
+            Assert.Single(Process.GetProcessesByName("WMS"));
         }
 
         [Fact]

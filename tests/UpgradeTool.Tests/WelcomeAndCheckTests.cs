@@ -1,3 +1,6 @@
+using System;
+using System.Diagnostics;
+using System.Text;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -15,6 +18,28 @@ namespace EVMETOR.UpgradeTool.Tests
             welcome.Show();
             Application.DoEvents();
             return welcome;
+        }
+
+        /// <summary>Titles of the windows on the display, as xdotool lists them.</summary>
+        private static string WindowNames()
+        {
+            using (Process search = Process.Start(new ProcessStartInfo("xdotool", "search --name . getwindowname %@") { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 }))
+            {
+                return search.StandardOutput.ReadToEnd();
+            }
+        }
+
+        [Fact]
+        public void Start_UnderAChineseLocale_OpensTheWelcomeScreen()
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "UpgradeTool.exe") { UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory };
+            start.EnvironmentVariables["LANG"] = start.EnvironmentVariables["LC_ALL"] = "zh_CN.UTF-8";
+            using (Process tool = Process.Start(start))
+            {
+                PumpUntil(() => tool.HasExited || WindowNames().Contains("示例公司WMS产品升级包"));
+                Assert.False(tool.HasExited);
+                tool.Kill();
+            }
         }
 
         [Fact]
