@@ -95,9 +95,9 @@ namespace EVMETOR.UpgradeTool
             this.btnCompleted.Enabled = true;
             this.btnCompleted.Focus();
 
-            // These are sites that were enabled but whose post-upgrade check did not pass; they
-            // are listed by customer name.
-            List<SiteConfigInfo> upgradeFailSites = Global.sitesConfig.Where(e => (e.upgradeEnable && !e.upgradeAutoCheckSuccess)).ToList();
+            // These are sites that were enabled but whose files were not all copied or whose
+            // post-upgrade check did not pass; they are listed by customer name.
+            List<SiteConfigInfo> upgradeFailSites = Global.sitesConfig.Where(e => (e.upgradeEnable && (!e.upgradeSuccess || !e.upgradeAutoCheckSuccess))).ToList();
             if(upgradeFailSites.Any())
             {
                 MessageBox.Show(this,string.Format("经升级程序自检，\r\n站点【{0}】可能升级失败，\r\n建议在升级完成后进行必要的人工自检，如果发现确实存在问题，建议重新升级！",string.Join(",",upgradeFailSites.Select(e=>e.custName))), "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);

@@ -100,7 +100,7 @@ namespace EVMETOR.UpgradeTool.Tests
         }
 
         [Fact]
-        public void Upgrade_CopiesOverReadOnlyFiles_ClearsUpgradeSuccessWhenAFileCannotBeCopied_AndWritesTheVersion()
+        public void UpgradeRun_CopiesOverReadOnlyFiles_ReportsTheSiteWhenAFileCannotBeCopied_AndWritesTheVersion()
         {
             string installDir = Path.Combine(TempDir, "wms");
             string readme = InstalledFile(installDir, "readme.txt", "old", true);
@@ -108,15 +108,14 @@ namespace EVMETOR.UpgradeTool.Tests
             InstalledFile(UnzipPath, "readme.txt", "new");
             InstalledFile(UnzipPath, "inuse.dll", "new");
             InstalledFile(UnzipPath, "sub/z.txt", "new");
-            SiteConfigInfo site = new SiteConfigInfo { strInstallPath = installDir };
-            Global.sitesConfig.Add(site);
 
             using (new FileStream(inUse, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
-                Call(new frmUpgradeSystem(new List<string> { "WMS" }), "Upgrade", site, false);
+                RunUpgrade(installDir);
+            PumpUntil(() => Messages.Count > 1);
 
             Assert.Equal("new", File.ReadAllText(readme));
             Assert.Equal("new", File.ReadAllText(Path.Combine(installDir, "sub", "z.txt")));
-            Assert.False(site.upgradeSuccess);
+            Assert.Equal(new[] { string.Format(StrContants.UPGRADE_FAIL_MSG, ""), "升级完成!当前版本为:2.0.0" }, Messages);
             Assert.Equal("2.0.0", Registry.GetValue(StrContants.Reg_Path, "Version", null));
         }
 
