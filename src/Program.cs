@@ -47,7 +47,7 @@ namespace EVMETOR.UpgradeTool
         {
             Assembly ret;
             string name = new AssemblyName(args.Name).FullName;
-            if (_dlls.TryGetValue(name, out ret) && ret != null)
+            if (_dlls.TryGetValue(name, out ret))
             {
                 return ret;
             }
