@@ -56,15 +56,15 @@ namespace EVMETOR.UpgradeTool
             ReportStatus("处理状态: 正在准备...");
             try
             {
-                // The process is matched by name without the .exe extension.
-                if (RunLocalEXE.CheckExistByProcessName("WMS"))
+                // The process is matched by name without the .exe extension. It is closed only
+                // when an enabled site is still to be upgraded, so with none it keeps running.
+                if (RunLocalEXE.CheckExistByProcessName("WMS") && Global.sitesConfig.Any(e => e.upgradeEnable && !e.finishedUpgrade))
                 {
                     Global.Write("关闭WMS.exe");
                     ReportLogger("检测到启动了WMS分拣系统，尝试关闭系统...");
                     RunLocalEXE.KillProcessByName("WMS");
                     // The restart flag goes on the first upgrade-enabled site because Upgrade
-                    // reads it only from that site. If no site is enabled, First throws and the
-                    // catch below reports a close failure.
+                    // reads it only from that site.
                     Global.sitesConfig.First(e => e.upgradeEnable).restartExe = true;
                 }
             }

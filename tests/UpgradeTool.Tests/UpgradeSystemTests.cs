@@ -90,6 +90,21 @@ namespace EVMETOR.UpgradeTool.Tests
         }
 
         [Fact]
+        public void UpgradeRun_WithNoSite_LeavesWmsRunning_AndEndsAndReports()
+        {
+            InstallWms(Path.Combine(TempDir, "wms"), "1.0.0");
+            string oldPids = WmsPids();
+            frmUpgradeSystem form = new frmUpgradeSystem(new List<string> { "WMS" });
+
+            form.Show();
+            PumpUntil(() => Messages.Count > 0);
+
+            Assert.Equal(new[] { "升级完成!当前版本为:2.0.0" }, Messages);
+            Assert.True(((Button)Field(form, "btnCompleted")).Enabled);
+            Assert.Equal(oldPids, WmsPids());
+        }
+
+        [Fact]
         public void UnZip_DecodesGb2312EntryNames()
         {
             MakePackage("说明/中文.txt");
