@@ -110,8 +110,8 @@ namespace EVMETOR.UpgradeTool
         public static string GetServerName(string connectionString)
         {
             SqlConnectionStringBuilder strBuilder = new SqlConnectionStringBuilder(connectionString);
-            string databaseName = strBuilder.DataSource;
-            return databaseName;
+            string serverName = strBuilder.DataSource;
+            return serverName;
         }
 
         /// <summary>
@@ -493,13 +493,13 @@ namespace EVMETOR.UpgradeTool
                 sqlserver.Connect(servername, uid, pwd);
 
                 SQLDMO.Databases allDatabases = sqlserver.Databases;
-                SQLDMO.Database DBbaseName = new SQLDMO.DatabaseClass();
-                DBbaseName = allDatabases.Item(dbname, uid);
+                SQLDMO.Database database = new SQLDMO.DatabaseClass();
+                database = allDatabases.Item(dbname, uid);
 
                 reader = new StreamReader(sqlFilePath, System.Text.Encoding.Default);
                 string strSql = reader.ReadToEnd();
 
-                DBbaseName.ExecuteImmediate(strSql, SQLDMO.SQLDMO_EXEC_TYPE.SQLDMOExec_Default, strSql.Length);
+                database.ExecuteImmediate(strSql, SQLDMO.SQLDMO_EXEC_TYPE.SQLDMOExec_Default, strSql.Length);
 
             }
             catch (Exception ex)

@@ -76,10 +76,10 @@ namespace EVMETOR.UpgradeTool
             string str = ConfigurationManager.AppSettings["SqlCmdTimeout"];
             if (str != null && (!string.IsNullOrEmpty(str.ToString().Trim())))
             {
-                int TmepV = 1200;
-                if (int.TryParse(str.ToString().Trim(), out TmepV))
+                int timeout;
+                if (int.TryParse(str.ToString().Trim(), out timeout))
                 {
-                    Global.SqlCmdTimeout = TmepV;
+                    Global.SqlCmdTimeout = timeout;
                 }
             }
         }

@@ -45,7 +45,7 @@ namespace EVMETOR.UpgradeTool
         /// <summary>
         /// These are entry names already reported during extraction; the list is never cleared.
         /// </summary>
-        List<string> lstTemp = new List<string>();
+        List<string> lstReportedEntries = new List<string>();
 
         /// <summary>
         /// 启动升级前的准备工作
@@ -326,7 +326,7 @@ namespace EVMETOR.UpgradeTool
 
                 // The builder is static and shared with CopyDir, so it is cleared to keep names
                 // from a previous site out of this log.
-                myStringBuilderObj.Clear();
+                logBuilder.Clear();
                 Global.Write("开始覆盖系统目录下文件...");
                 //批量遍历替换指定目录下面所有的文件
                 bool copySuccess = true;
@@ -338,9 +338,9 @@ namespace EVMETOR.UpgradeTool
                 {
                     site.upgradeSuccess = false;
                 }
-                if (myStringBuilderObj.Length > 0)
+                if (logBuilder.Length > 0)
                 {
-                    ReportLogger(myStringBuilderObj.ToString());
+                    ReportLogger(logBuilder.ToString());
                 }
             }
 
@@ -552,11 +552,11 @@ namespace EVMETOR.UpgradeTool
         #region POS数据解压
         private void ZipFile_ExtractProgress(object sender, ExtractProgressEventArgs e)
         {
-            // ExtractProgress fires several times per entry. lstTemp lets each entry name be
-            // logged once, and events without an entry total are skipped.
-            if (e.EntriesTotal > 0 && !lstTemp.Contains(e.CurrentEntry.FileName))
+            // ExtractProgress fires several times per entry. lstReportedEntries lets each entry name
+            // be logged once, and events without an entry total are skipped.
+            if (e.EntriesTotal > 0 && !lstReportedEntries.Contains(e.CurrentEntry.FileName))
             {
-                lstTemp.Add(e.CurrentEntry.FileName);
+                lstReportedEntries.Add(e.CurrentEntry.FileName);
                 this.ReportLogger(e.CurrentEntry.FileName);
                 // Maximum is set before Value so Value never exceeds the previous maximum.
                 this.progressBar1.Maximum=e.EntriesTotal;
@@ -653,18 +653,18 @@ namespace EVMETOR.UpgradeTool
         }
 
         //接收输出流
-        private static StringBuilder myStringBuilderObj = new StringBuilder();
+        private static StringBuilder logBuilder = new StringBuilder();
         void exeProcess_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
             if (!string.IsNullOrEmpty(e.Data))
             {
                 // Lines are prepended so the newest is first; the first line gets no trailing
                 // newline.
-                myStringBuilderObj.Insert(0, myStringBuilderObj.Length == 0 ? e.Data : e.Data + "\r\n");
-                if (myStringBuilderObj.Length > 1000)
+                logBuilder.Insert(0, logBuilder.Length == 0 ? e.Data : e.Data + "\r\n");
+                if (logBuilder.Length > 1000)
                 {
-                    ReportLogger(myStringBuilderObj.ToString());
-                    myStringBuilderObj.Clear();
+                    ReportLogger(logBuilder.ToString());
+                    logBuilder.Clear();
                 }
                 // Each non-empty xcopy output line advances the bar by one step.
                 ReportProcess(1);
@@ -709,7 +709,7 @@ namespace EVMETOR.UpgradeTool
                     }
                     // The name is queued before the copy, so files that fail to copy still appear
                     // in the log.
-                    myStringBuilderObj.Insert(0, myStringBuilderObj.Length == 0 ? afile : afile + "\r\n");
+                    logBuilder.Insert(0, logBuilder.Length == 0 ? afile : afile + "\r\n");
                     try
                     {
                         File.Copy(file, destPath + afile, true);
@@ -731,10 +731,10 @@ namespace EVMETOR.UpgradeTool
                     }
                     // The log is flushed in batches of about 200 characters to limit textbox
                     // rewrites.
-                    if (myStringBuilderObj.Length > 200)
+                    if (logBuilder.Length > 200)
                     {
-                        ReportLogger(myStringBuilderObj.ToString());
-                        myStringBuilderObj.Clear();
+                        ReportLogger(logBuilder.ToString());
+                        logBuilder.Clear();
                         ReportPercentProcess("");
                     }
                 }

@@ -44,24 +44,24 @@ namespace EVMETOR.UpgradeTool
         /// </summary>
         private void CheckUpdate()
         {
-            string webServerCurrentVersion = ConfigurationManager.AppSettings["Version"];
-            Microsoft.Win32.RegistryKey astKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(@"SOFTWARE\EVMETOR\{0}", ConfigurationManager.AppSettings["ProductName"]));
-            if (astKey != null)
+            string currentVersion = ConfigurationManager.AppSettings["Version"];
+            Microsoft.Win32.RegistryKey productKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(@"SOFTWARE\EVMETOR\{0}", ConfigurationManager.AppSettings["ProductName"]));
+            if (productKey != null)
             {
                 // The Version value must be stored as a string; any other registry type makes this
                 // cast throw.
-                string pathVersion = (string)astKey.GetValue("Version");
-                if (!string.IsNullOrEmpty(pathVersion))
+                string installedVersion = (string)productKey.GetValue("Version");
+                if (!string.IsNullOrEmpty(installedVersion))
                 {
-                    if (Global.CompareVersion(pathVersion, webServerCurrentVersion))
+                    if (Global.CompareVersion(installedVersion, currentVersion))
                     {
                         chkListBox.Items.Add(string.Format("{0}(V{1} --> V{2})",
-                            ConfigurationManager.AppSettings["ProductName"], pathVersion, webServerCurrentVersion));
+                            ConfigurationManager.AppSettings["ProductName"], installedVersion, currentVersion));
                         //默认将该项选中
                         chkListBox.SetItemChecked(chkListBox.Items.Count - 1, true);
                     }
                 }
-                astKey.Close();
+                productKey.Close();
             }
         }
         private void btnNext_Click(object sender, EventArgs e)
