@@ -211,9 +211,8 @@ namespace EVMETOR.UpgradeTool
                 conn.Open();
                 // With CloseConnection, the connection closes when the caller closes or disposes
                 // the returned reader, so the caller must always do so.
-                DbDataReader tmpReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+                reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                 cmd.Parameters.Clear();
-                reader = tmpReader;
             }
             catch (SqlException ex)
             {
@@ -493,8 +492,7 @@ namespace EVMETOR.UpgradeTool
                 sqlserver.Connect(servername, uid, pwd);
 
                 SQLDMO.Databases allDatabases = sqlserver.Databases;
-                SQLDMO.Database database = new SQLDMO.DatabaseClass();
-                database = allDatabases.Item(dbname, uid);
+                SQLDMO.Database database = allDatabases.Item(dbname, uid);
 
                 reader = new StreamReader(sqlFilePath, System.Text.Encoding.Default);
                 string strSql = reader.ReadToEnd();

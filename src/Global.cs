@@ -74,10 +74,10 @@ namespace EVMETOR.UpgradeTool
             _filterFiles = ConfigurationManager.AppSettings["FilterFiles"];
 
             string str = ConfigurationManager.AppSettings["SqlCmdTimeout"];
-            if (str != null && (!string.IsNullOrEmpty(str.ToString().Trim())))
+            if (str != null && (!string.IsNullOrEmpty(str.Trim())))
             {
                 int timeout;
-                if (int.TryParse(str.ToString().Trim(), out timeout))
+                if (int.TryParse(str.Trim(), out timeout))
                 {
                     Global.SqlCmdTimeout = timeout;
                 }
@@ -792,9 +792,9 @@ namespace EVMETOR.UpgradeTool
                 if (!string.IsNullOrEmpty(sqlVerString))
                 {
                     string versionPrefix = sqlVerString.Split('.')[0];
-                    int versionPrefixInt = -1;
-                    int sqlVersion = int.TryParse(versionPrefix, out versionPrefixInt) ? versionPrefixInt : versionPrefixInt;
-                    return sqlVersion;
+                    int versionPrefixInt;
+                    int.TryParse(versionPrefix, out versionPrefixInt);
+                    return versionPrefixInt;
                 }
 
                 return -1;
@@ -844,7 +844,7 @@ namespace EVMETOR.UpgradeTool
         public static string GetLocalSysParam(string section, string key, string def, string filePath)
         {
             StringBuilder stringBuilder = new StringBuilder(255);
-            int getRes = GetPrivateProfileString(section, key, def, stringBuilder, 255, filePath);
+            GetPrivateProfileString(section, key, def, stringBuilder, 255, filePath);
             return stringBuilder.ToString();
 
         }
@@ -1107,9 +1107,7 @@ namespace EVMETOR.UpgradeTool
         {
             get
             {
-                string title = string.Empty;
-                title = string.Format("示例公司{0}产品升级包", StrContants.PRODUCT_NAME);
-                return title;
+                return string.Format("示例公司{0}产品升级包", StrContants.PRODUCT_NAME);
             }
         }
 

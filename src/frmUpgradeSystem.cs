@@ -751,7 +751,6 @@ namespace EVMETOR.UpgradeTool
             // The recursive call's return value is not needed because every level adds into the
             // _totalCount field and returns it. The caller must zero _totalCount first: two
             // 120-file runs without a reset would report 240.
-            DirectoryInfo theFolder = new DirectoryInfo(path);
             string[] fileList = Directory.GetFileSystemEntries(path);
             foreach (string file in fileList)
             {
@@ -830,7 +829,6 @@ namespace EVMETOR.UpgradeTool
                 //某个目录不存在，可能是什么升级操作都没发生过，不存在一方覆盖另一方的问题
                 return true;
             }
-            var special = StrContants.APP_CODE.ToUpper();
             List<string> ignoreFiles = new List<string>();
             foreach (var ignoreFile in ignoreFiles)
             {
