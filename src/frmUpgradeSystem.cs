@@ -100,9 +100,9 @@ namespace EVMETOR.UpgradeTool
             List<SiteConfigInfo> upgradeFailSites = Global.sitesConfig.Where(e => (e.upgradeEnable && (!e.upgradeSuccess || !e.upgradeAutoCheckSuccess))).ToList();
             if(upgradeFailSites.Any())
             {
-                MessageBox.Show(this,string.Format("经升级程序自检，\r\n站点【{0}】可能升级失败，\r\n建议在升级完成后进行必要的人工自检，如果发现确实存在问题，建议重新升级！",string.Join(",",upgradeFailSites.Select(e=>e.custName))), "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show(this,string.Format(StrContants.UPGRADE_FAIL_MSG,string.Join(",",upgradeFailSites.Select(e=>e.custName))), "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
-            MessageBox.Show(this, string.Format("升级完成!当前版本为:{0}",StrContants.CURRENT_V), "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            MessageBox.Show(this, string.Format(StrContants.UPGRADE_FINISH_MSG,StrContants.CURRENT_V), "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace EVMETOR.UpgradeTool
             }
             catch (Exception ex)
             {
-                MessageBox.Show("升级失败,失败原因:" + ex.Message, "提示:[激活窗体后,按Ctrl+c即可复制该信息到剪贴板.]");
+                MessageBox.Show("升级失败,失败原因:" + ex.Message, "提示:[" + StrContants.COPY_MSG + "]");
             }
         }
 
